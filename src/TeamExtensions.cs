@@ -1,0 +1,34 @@
+/// <summary>
+/// Extension methods that store a player's team as the "team" custom property.
+/// </summary>
+internal static class TeamExtensions
+{
+	public static PunTeams.Team GetTeam(this PhotonPlayer player)
+	{
+		object obj;
+		if (player.customProperties.TryGetValue("team", out obj))
+		{
+			// The team is stored as a byte, so it is unboxed to byte before the cast to the enum.
+			return (PunTeams.Team)((byte)obj);
+		}
+		return PunTeams.Team.none;
+	}
+	
+	public static void SetTeam(this PhotonPlayer player, PunTeams.Team team)
+	{
+		if (!PhotonNetwork.connectedAndReady)
+		{
+			UnityEngine.Debug.LogWarning("JoinTeam was called in state: " + PhotonNetwork.connectionStateDetailed + ". Not connectedAndReady.");
+		}
+		PunTeams.Team team2 = TeamExtensions.GetTeam(PhotonNetwork.player);
+		// Properties are sent only when the local player's team differs, which avoids a redundant
+		// network update.
+		if (team2 != team)
+		{
+			PhotonPlayer player2 = PhotonNetwork.player;
+			ExitGames.Client.Photon.Hashtable hashtable = new ExitGames.Client.Photon.Hashtable();
+			hashtable.Add("team", (byte)team);
+		    player2.SetCustomProperties(hashtable);
+		}
+	}
+}

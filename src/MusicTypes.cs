@@ -1,0 +1,5 @@
+public enum MusicTypes
+{
+    None,
+    Main
+}

@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// A run of the game as the README starts it, on a fresh device with its own saved settings; what
+/// the game prints is kept. Disposing it checks that no script threw.
+/// </summary>
+sealed class Play : IDisposable
+{
+    public readonly string prefs;
+    public readonly Host host;
+    private readonly StringWriter output = new StringWriter();
+    private readonly TextWriter console = Console.Out;
+
+    public Play(string prefsFile = null, Action beforeStart = null)
+    {
+        prefs = prefsFile ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "stones-" + Guid.NewGuid() + ".json");
+        Console.SetOut(output);
+        host = new Host(prefs);
+        if (beforeStart != null)
+        {
+            beforeStart();
+        }
+        host.Start();
+    }
+
+    /// <summary>A player back for another run: named, tutorial done.</summary>
+    public static Play Returning(Action beforeStart = null)
+    {
+        string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "stones-" + Guid.NewGuid() + ".json");
+        Dictionary<string, string> saved = Enumerable.Range(0, 7).ToDictionary(i => "Tutorial_TutorialSlide" + i + "_State", i => "Complete");
+        saved["inputNameShow"] = "1";
+        File.WriteAllText(file, System.Text.Json.JsonSerializer.Serialize(saved));
+        return new Play(file, beforeStart);
+    }
+
+    public string Output
+    {
+        get { return output.ToString(); }
+    }
+
+    public string Show()
+    {
+        return host.Show();
+    }
+
+    /// <summary>Starts a local game and puts stones on the points in turn, yellow first.</summary>
+    public void Local(params int[] points)
+    {
+        host.Tap("PlayLocal");
+        host.Wait(3);
+        Put(points);
+    }
+
+    public void Put(params int[] points)
+    {
+        foreach (int point in points)
+        {
+            host.Tap("Point" + point);
+        }
+    }
+
+    public string Board()
+    {
+        string[] lines = Show().Split('\n');
+        return string.Join("|", lines.Where(line => line.StartsWith("  ")).Select(line => line.Trim()));
+    }
+
+    /// <summary>The next launch on the same device.</summary>
+    public Play Again()
+    {
+        Dispose();
+        return new Play(prefs);
+    }
+
+    public void Dispose()
+    {
+        Console.SetOut(console);
+        Assert.Empty(Engine.errors);
+    }
+}

@@ -66,18 +66,18 @@ public class MenuScreen : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Same pattern as the local button, for tutorial slide 6.
+	/// Same pattern as the local button, for tutorial slide 5, whose target is this button.
 	/// </summary>
 	public void OnOnlineButtonPress(bool isPressed)
 	{
 		GA.API.Design.NewEvent("PlayOnline");
-		if (isPressed && Tutorial.Instance.IsActiveSlide(6))
+		if (isPressed && Tutorial.Instance.IsActiveSlide(5))
 		{
-			Tutorial.Instance.slides[6].StopTargetScale();
+			Tutorial.Instance.slides[5].StopTargetScale();
 		}
-		else if(!isPressed && Tutorial.Instance.IsActiveSlide(6))
+		else if(!isPressed && Tutorial.Instance.IsActiveSlide(5))
 		{
-			Tutorial.Instance.slides[6].StartTargetScale();
+			Tutorial.Instance.slides[5].StartTargetScale();
 		}
 	}
 

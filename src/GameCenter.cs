@@ -24,8 +24,7 @@ public class GameCenter : MonoBehaviour {
 
     public void OnGameCenterPressed()
     {
-
-        
+        UnityEngine.SocialPlatforms.GameCenter.GameCenterPlatform.ShowLeaderboardUI(LEADER_BOARD_ID, UnityEngine.SocialPlatforms.TimeScope.AllTime);
     }
 
 }

@@ -134,6 +134,7 @@ public class MenuScreen : MonoBehaviour
 
 	public void OnFacebookPressed()
 	{
+		FacebookManager.Instance.FacebookBtnPressed();
 	}
 
 	public void OnTwitterPressed()

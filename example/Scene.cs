@@ -145,10 +145,7 @@ public static class Scene
     /// <summary>Nine points 440 pixels (0.55 units) apart, a path each way along every step of a line, six stones.</summary>
     private static GameField Board(GameObject board, Transform stones)
     {
-        GameField field = board.AddComponent<GameField>();
-        field.stonePoints = Enumerable.Range(1, 9).Select(i => Point(i, board.transform)).ToArray();
-        field.yellowWinPoints = new StonePoint[0];
-        field.blueWinPoints = new StonePoint[0];
+        StonePoint[] points = Enumerable.Range(1, 9).Select(i => Point(i, board.transform)).ToArray();
         int[][] lines = { new[] { 1, 2, 3 }, new[] { 4, 5, 6 }, new[] { 7, 8, 9 }, new[] { 1, 4, 7 },
             new[] { 2, 5, 8 }, new[] { 3, 6, 9 }, new[] { 1, 5, 9 }, new[] { 3, 5, 7 } };
         List<StonePath> paths = new List<StonePath>();
@@ -156,15 +153,21 @@ public static class Scene
         {
             for (int k = 0; k < 2; k++)
             {
-                paths.Add(Path(field.stonePoints[line[k] - 1], field.stonePoints[line[k + 1] - 1], board.transform));
-                paths.Add(Path(field.stonePoints[line[k + 1] - 1], field.stonePoints[line[k] - 1], board.transform));
+                paths.Add(Path(points[line[k] - 1], points[line[k + 1] - 1], board.transform));
+                paths.Add(Path(points[line[k + 1] - 1], points[line[k] - 1], board.transform));
             }
         }
-        field.allPathes = paths.ToArray();
-        foreach (StonePoint point in field.stonePoints)
+        foreach (StonePoint point in points)
         {
             point.connectedStonePoints = paths.Where(p => p.point1 == point).Select(p => p.point2).ToArray();
         }
+        // Added after the points, so their Start has put their glow away before GameField's Start
+        // readies it, transparent.
+        GameField field = board.AddComponent<GameField>();
+        field.stonePoints = points;
+        field.allPathes = paths.ToArray();
+        field.yellowWinPoints = new StonePoint[0];
+        field.blueWinPoints = new StonePoint[0];
         field.stones = new[] { "YellowStone1", "YellowStone2", "YellowStone3", "BlueStone1", "BlueStone2", "BlueStone3" }
             .Select(name => Stone(name, stones)).ToArray();
         return field;

@@ -30,11 +30,11 @@ sealed class Play : IDisposable
         host.Start();
     }
 
-    /// <summary>A player back for another run: named, tutorial done.</summary>
-    public static Play Returning(Action beforeStart = null)
+    /// <summary>A player back for another run: named, with the first slidesDone tutorial slides done.</summary>
+    public static Play Returning(Action beforeStart = null, int slidesDone = 7)
     {
         string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "stones-" + Guid.NewGuid() + ".json");
-        Dictionary<string, string> saved = Enumerable.Range(0, 7).ToDictionary(i => "Tutorial_TutorialSlide" + i + "_State", i => "Complete");
+        Dictionary<string, string> saved = Enumerable.Range(0, slidesDone).ToDictionary(i => "Tutorial_TutorialSlide" + i + "_State", i => "Complete");
         saved["inputNameShow"] = "1";
         File.WriteAllText(file, System.Text.Json.JsonSerializer.Serialize(saved));
         return new Play(file, beforeStart);

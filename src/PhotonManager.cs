@@ -286,6 +286,7 @@ public class PhotonManager : Photon.MonoBehaviour
 	{
         if (PhotonNetwork.otherPlayers.Length == 0)
         {
+            currentState = State.None;
             UIController.Instance.uiPopup.UpdateMessage(TextManager.failConectedRoom);
             FindGame();
             joinRoomTryCount++;

@@ -42,11 +42,9 @@ public class Host
         PlayGamesPlatform.Instance = new PlayGamesPlatform();
     }
 
-    /// <summary>Loads the scene and runs its first three seconds.</summary>
     public void Start()
     {
-        Engine.LoadScene(Scene.Build);
-        Wait(3);
+        Load();
     }
 
     /// <summary>Runs one command; false once the run is over.</summary>
@@ -204,10 +202,11 @@ public class Host
         Frame();
     }
 
+    /// <summary>Loads the scene and runs its first three seconds.</summary>
     public void Load()
     {
         Engine.LoadScene(Scene.Build);
-        Frame();
+        Wait(3);
     }
 
     /// <summary>What a player would see: screen, popup, tutorial, names, timer, switches, turn and board.</summary>

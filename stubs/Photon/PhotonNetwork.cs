@@ -29,7 +29,7 @@ public enum PhotonTargets
 
 public static class PhotonNetwork
 {
-    private static readonly Queue<Action> steps = new Queue<Action>();
+    private static readonly Queue<(int frame, Action step)> steps = new Queue<(int, Action)>();
     private static PhotonHandler handler;
 
     public static PeerState connectionStateDetailed { get; private set; }
@@ -73,7 +73,7 @@ public static class PhotonNetwork
         }
         steps.Clear();
         Enter(PeerState.ConnectingToMasterserver, PeerStateValue.Connecting);
-        steps.Enqueue(() =>
+        Later(() =>
         {
             Enter(PeerState.ConnectedToMaster, PeerStateValue.Connected);
             FetchServerTimestamp();
@@ -90,7 +90,7 @@ public static class PhotonNetwork
     public static void JoinRoom(string roomName)
     {
         Enter(PeerState.Joining, PeerStateValue.Connected);
-        steps.Enqueue(() =>
+        Later(() =>
         {
             Room target = PhotonServer.rooms.FirstOrDefault(r => r.name == roomName);
             if (target == null || !target.open || target.playerCount >= target.maxPlayers)
@@ -106,7 +106,7 @@ public static class PhotonNetwork
     public static void CreateRoom(string roomName, RoomOptions roomOptions, object typedLobby)
     {
         Enter(PeerState.Joining, PeerStateValue.Connected);
-        steps.Enqueue(() =>
+        Later(() =>
         {
             if (PhotonServer.rooms.Any(r => r.name == roomName))
             {
@@ -130,7 +130,7 @@ public static class PhotonNetwork
         LeaveRoom();
         steps.Clear();
         Enter(PeerState.Disconnecting, PeerStateValue.Disconnecting);
-        steps.Enqueue(() =>
+        Later(() =>
         {
             Enter(PeerState.Disconnected, PeerStateValue.Disconnected);
             Send("OnDisconnectedFromPhoton");
@@ -166,12 +166,18 @@ public static class PhotonNetwork
         }
     }
 
+    /// <summary>Runs the first pending step, unless it was asked for in this frame.</summary>
     internal static void Service()
     {
-        if (steps.Count > 0)
+        if (steps.Count > 0 && steps.Peek().frame < Engine.frameCount)
         {
-            steps.Dequeue()();
+            steps.Dequeue().step();
         }
+    }
+
+    private static void Later(Action step)
+    {
+        steps.Enqueue((Engine.frameCount, step));
     }
 
     private static void Enter(PeerState state, PeerStateValue peerState)
@@ -197,7 +203,7 @@ public static class PhotonNetwork
 
     private static void ToLobby()
     {
-        steps.Enqueue(() =>
+        Later(() =>
         {
             Enter(PeerState.JoinedLobby, PeerStateValue.Connected);
             Send("OnJoinedLobby");

@@ -97,6 +97,25 @@ public class TutorialAndComputerTests
     }
 
     [Fact]
+    public void HoldingPlayOnlineStopsThePulseOfItsSlide()
+    {
+        using (Play play = Play.Returning(null, 5))
+        {
+            Assert.Contains("tutorial: Choose 'Play online' to play against online players [Skip]", play.Show());
+            Transform button = GameObject.Find("PlayOnline").transform;
+            UnityEngine.Input.mousePosition = button.position;
+            UnityEngine.Input.pointerHeld = true;
+            play.host.Wait(1);
+            Vector3 held = button.localScale;
+            play.host.Wait(0.5f);
+            Assert.True(held == button.localScale);
+            UnityEngine.Input.pointerHeld = false;
+            play.host.Wait(0.5f);
+            Assert.False(held == button.localScale);
+        }
+    }
+
+    [Fact]
     public void ASideSwitchedToTheComputerPutsAndSlidesItsStonesAfterOneToThreeSeconds()
     {
         Random.InitState(7);

@@ -15,7 +15,7 @@ public class Host
   type NAME TEXT         the text of that input field, then submit
   key KEY                a key (Escape, Space) down for a frame, then up
   wait SECONDS           run the frames of that time
-  set platform VALUE     LinuxPlayer, Android or IPhonePlayer
+  set platform VALUE     LinuxPlayer or Android
   set net on|off         whether the internet is reachable
   set orientation VALUE  Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown
   seed N                 seed the random numbers

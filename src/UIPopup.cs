@@ -81,12 +81,10 @@ public class UIPopup : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The OK button of a confirmation and the restart button of a finished game.
+    /// </summary>
     public void OnOkPressed()
-    {
-        Press(onOk, ButtonEvent.OK, hideOnButton);
-    }
-
-    public void OnRestartPressed()
     {
         Press(onOk, ButtonEvent.OK, hideOnButton);
     }

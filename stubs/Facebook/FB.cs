@@ -11,7 +11,6 @@ public delegate void FacebookDelegate(FBResult result);
 
 public class FBResult
 {
-    public string Error;
 }
 
 public static class FB
@@ -44,7 +43,7 @@ public static class FB
         Debug.Log("FB.Login " + scope + ": " + (IsLoggedIn ? "logged in" : "refused"));
         if (callback != null)
         {
-            callback(new FBResult { Error = IsLoggedIn ? null : "User cancelled login" });
+            callback(new FBResult());
         }
     }
 

@@ -11,18 +11,24 @@ public abstract class UITweener : MonoBehaviour
 
     protected abstract void Sample(float factor);
 
-    protected static T Begin<T>(GameObject go, float duration) where T : UITweener
+    /// <summary>The object's tweener of that kind, made if it has none, set to run from the start.</summary>
+    protected static T Prepare<T>(GameObject go, float duration) where T : UITweener
     {
         T tween = go.GetComponent<T>() ?? go.AddComponent<T>();
         tween.duration = duration;
         tween.elapsed = 0;
-        tween.enabled = true;
+        return tween;
+    }
+
+    /// <summary>Runs over the duration; with none, ends at once.</summary>
+    protected void Play()
+    {
+        enabled = true;
         if (duration <= 0)
         {
-            tween.Sample(1);
-            tween.enabled = false;
+            Sample(1);
+            enabled = false;
         }
-        return tween;
     }
 
     void Update()
@@ -45,10 +51,11 @@ public class TweenAlpha : UITweener
     public static TweenAlpha Begin(GameObject go, float duration, float alpha)
     {
         UIWidget widget = go.GetComponent<UIWidget>();
-        TweenAlpha tween = go.GetComponent<TweenAlpha>() ?? go.AddComponent<TweenAlpha>();
+        TweenAlpha tween = Prepare<TweenAlpha>(go, duration);
         tween.from = widget == null ? alpha : widget.alpha;
         tween.to = alpha;
-        return Begin<TweenAlpha>(go, duration);
+        tween.Play();
+        return tween;
     }
 
     protected override void Sample(float factor)
@@ -68,10 +75,11 @@ public class TweenScale : UITweener
 
     public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
     {
-        TweenScale tween = go.GetComponent<TweenScale>() ?? go.AddComponent<TweenScale>();
+        TweenScale tween = Prepare<TweenScale>(go, duration);
         tween.from = go.transform.localScale;
         tween.to = scale;
-        return Begin<TweenScale>(go, duration);
+        tween.Play();
+        return tween;
     }
 
     protected override void Sample(float factor)

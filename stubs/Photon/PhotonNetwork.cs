@@ -23,7 +23,6 @@ public enum PeerState
 
 public enum PhotonTargets
 {
-    All,
     Others
 }
 
@@ -99,7 +98,7 @@ public static class PhotonNetwork
                 Fail("OnPhotonJoinRoomFailed", 32765, target == null ? "Game does not exist" : "Game full");
                 return;
             }
-            Enter(target);
+            JoinedRoom(target);
         });
     }
 
@@ -116,7 +115,7 @@ public static class PhotonNetwork
             Room created = new Room(roomName, roomOptions.maxPlayers);
             PhotonServer.rooms.Add(created);
             Send("OnCreatedRoom");
-            Enter(created);
+            JoinedRoom(created);
         });
     }
 
@@ -186,7 +185,7 @@ public static class PhotonNetwork
         networkingPeer.PeerState = peerState;
     }
 
-    private static void Enter(Room target)
+    private static void JoinedRoom(Room target)
     {
         target.players.Add(player);
         room = target;
@@ -326,13 +325,9 @@ namespace Photon
 
 public class PhotonView : Photon.MonoBehaviour
 {
-    /// <summary>Sent through the server stand-in to the other player; All runs it here too.</summary>
+    /// <summary>Sent through the server stand-in to the other player.</summary>
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
-        if (target == PhotonTargets.All)
-        {
-            Receive(methodName, parameters);
-        }
         PhotonServer.Relay(methodName, parameters);
     }
 
@@ -370,6 +365,7 @@ public class PhotonHandler : UnityEngine.MonoBehaviour
 /// <summary>Logs the connection events it receives.</summary>
 public class SupportLogging : UnityEngine.MonoBehaviour
 {
+    /// <summary>Kept as set; with no network there is no traffic to count.</summary>
     public bool LogTrafficStats;
 
     void OnConnectedToPhoton()

@@ -73,11 +73,6 @@ namespace UnityEngine
         {
             return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         }
-
-        public override string ToString()
-        {
-            return string.Format("({0:0.00}, {1:0.00}, {2:0.00})", x, y, z);
-        }
     }
 
     public struct Vector2

@@ -11,7 +11,6 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None,
         Space,
         Escape
     }
@@ -30,14 +29,12 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         LinuxPlayer,
-        Android,
-        IPhonePlayer
+        Android
     }
 
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 
@@ -103,7 +100,7 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform { get; set; }
 
-        public static NetworkReachability internetReachability { get; set; }
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         public static void Quit()
         {

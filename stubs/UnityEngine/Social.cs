@@ -38,8 +38,6 @@ namespace UnityEngine.SocialPlatforms
 {
     public enum TimeScope
     {
-        Today,
-        Week,
         AllTime
     }
 

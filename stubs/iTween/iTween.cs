@@ -10,7 +10,6 @@ public class iTween : MonoBehaviour
     public enum EaseType
     {
         linear,
-        easeInExpo,
         easeOutBack,
         easeInBack
     }
@@ -18,7 +17,6 @@ public class iTween : MonoBehaviour
     public enum LoopType
     {
         none,
-        loop,
         pingPong
     }
 

@@ -23,10 +23,10 @@ public class OnlineTests
         return seen;
     }
 
-    /// <summary>Searches, is joined by Ann, who sends SetPlayer: the local player gets that colour.</summary>
-    private static void Joined(Play play, string localColour)
+    /// <summary>Taps the button that searches, is joined by Ann, who sends SetPlayer: the local player gets that colour.</summary>
+    private static void Joined(Play play, string localColour, string searchButton = "PlayOnline")
     {
-        play.host.Tap("PlayOnline");
+        play.host.Tap(searchButton);
         SearchUntil(play, "Waiting for the opponent");
         play.host.Remote("join", new[] { "Ann" });
         play.host.Remote("rpc", new[] { "SetPlayer", localColour });
@@ -110,18 +110,10 @@ public class OnlineTests
             play.host.Remote("leave", new string[0]);
             play.host.Wait(0.1f);
             Assert.Equal("popup: Opponent disconnected! [PopupRestart] [PopupMenu]", Popup(play));
-            play.host.Tap("PopupRestart");
-            SearchUntil(play, "Waiting for the opponent");
-            play.host.Remote("join", new[] { "Cy" });
-            Remote(play, "SetPlayer", "Yellow");
-            play.host.Wait(0.2f);
+            Joined(play, "Yellow", "PopupRestart");
             play.host.Remote("drop", new string[0]);
             Assert.Equal("popup: Connection lost [PopupRestart] [PopupMenu]", Popup(play));
-            play.host.Tap("PopupRestart");
-            SearchUntil(play, "Waiting for the opponent");
-            play.host.Remote("join", new[] { "Di" });
-            Remote(play, "SetPlayer", "Blue");
-            play.host.Wait(0.2f);
+            Joined(play, "Blue", "PopupRestart");
             play.host.Pause(true);
             Assert.Equal("popup: Connection lost [PopupRestart] [PopupMenu]", Popup(play));
         }

@@ -74,7 +74,8 @@ public class Host
                 default: Console.WriteLine("Unknown command " + words[0] + ": help lists them."); break;
             }
         }
-        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
+        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException
+            || e is System.Reflection.TargetParameterCountException)
         {
             Console.WriteLine("Cannot run \"" + line.Trim() + "\": help lists the commands.");
         }

@@ -63,7 +63,7 @@ public class FrameAnimation : MonoBehaviour
                 // Steps forward at frame 0 or while moving forward short of the last frame. At the
                 // end with pingPong, loop reverses the direction. Without loop, the last frame
                 // stays shown.
-                if ((!inverse && currentFrameIndex < framesAtlas.spriteList.Count - 1) || (currentFrameIndex == 0))
+                else if ((!inverse && currentFrameIndex < framesAtlas.spriteList.Count - 1) || (currentFrameIndex == 0))
                 {
                     inverse = false;
                     currentFrameIndex ++;

@@ -23,14 +23,18 @@ public class OnlineTests
         return seen;
     }
 
-    /// <summary>Taps the button that searches, is joined by Ann, who sends SetPlayer: the local player gets that colour.</summary>
-    private static void Joined(Play play, string localColour, string searchButton = "PlayOnline")
+    /// <summary>
+    /// Taps the button that searches, is joined by Ann, who sends SetPlayer: the local player gets that colour.
+    /// The search's messages are returned.
+    /// </summary>
+    private static string Joined(Play play, string localColour, string searchButton = "PlayOnline")
     {
         play.host.Tap(searchButton);
-        SearchUntil(play, "Waiting for the opponent");
+        string seen = SearchUntil(play, "Waiting for the opponent");
         play.host.Remote("join", new[] { "Ann" });
         play.host.Remote("rpc", new[] { "SetPlayer", localColour });
         play.host.Wait(0.2f);
+        return seen;
     }
 
     private static void Remote(Play play, string method, params string[] args)
@@ -46,11 +50,15 @@ public class OnlineTests
             play.host.Tap("PlayOnline");
             Assert.Equal("|Connecting to the server|Creating a room", SearchUntil(play, "Waiting for the opponent"));
             UISprite frame = UIController.Instance.uiPopup.loadingAnimation.GetComponent<UISprite>();
-            string first = frame.spriteName;
-            play.host.Wait(0.3f);
+            string shown = "";
+            for (int step = 0; step < 72; step++)
+            {
+                play.host.Wait(1 / 60f);
+                shown += shown.EndsWith(frame.spriteName) ? "" : " " + frame.spriteName;
+            }
             Assert.True(frame.enabled);
-            Assert.NotEqual(first, frame.spriteName);
-            play.host.Wait(19);
+            Assert.Contains("loading6 loading7 loading0 loading1", shown);
+            play.host.Wait(18);
             Assert.Contains("Waiting for the opponent", Popup(play));
             play.host.Wait(1);
             Assert.Equal("popup: Opponent not found [Close]", Popup(play));
@@ -106,14 +114,25 @@ public class OnlineTests
     {
         using (Play play = Play.Returning())
         {
-            Joined(play, "Blue");
+            play.host.Tap("PlayOnline");
+            SearchUntil(play, "Waiting for the opponent");
+            play.host.Remote("drop", new string[0]);
+            play.host.Wait(20);
+            play.host.Tap("Close");
+            play.host.Wait(3);
+            // The server took the lost player out of its room, and the empty room went.
+            Assert.Equal("|Connecting to the server|Creating a room", Joined(play, "Blue"));
             play.host.Remote("leave", new string[0]);
             play.host.Wait(0.1f);
             Assert.Equal("popup: Opponent disconnected! [PopupRestart] [PopupMenu]", Popup(play));
             Joined(play, "Yellow", "PopupRestart");
             play.host.Remote("drop", new string[0]);
             Assert.Equal("popup: Connection lost [PopupRestart] [PopupMenu]", Popup(play));
-            Joined(play, "Blue", "PopupRestart");
+            // Ann's room stays for her, and the new search joins it and draws the colours.
+            play.host.Tap("PopupRestart");
+            play.host.Wait(0.5f);
+            Assert.Contains("RPC SetPlayer(", play.Output);
+            Assert.Contains("Ann", play.Show());
             play.host.Pause(true);
             Assert.Equal("popup: Connection lost [PopupRestart] [PopupMenu]", Popup(play));
         }

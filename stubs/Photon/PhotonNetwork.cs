@@ -147,10 +147,10 @@ public static class PhotonNetwork
         networkingPeer.tickAtFetch = Environment.TickCount;
     }
 
-    /// <summary>The connection is lost: the client goes back to PeerCreated and is told so.</summary>
+    /// <summary>The connection is lost: the server takes the client out of its room, and the client goes back to PeerCreated and is told so.</summary>
     internal static void Drop()
     {
-        room = null;
+        LeaveRoom();
         steps.Clear();
         Enter(PeerState.PeerCreated, PeerStateValue.Disconnected);
         Send("OnDisconnectedFromPhoton");

@@ -245,7 +245,7 @@ namespace UnityEngine
             {
                 if (values == null)
                 {
-                    values = File.Exists(file)
+                    values = File.Exists(file) && new FileInfo(file).Length > 0
                         ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file))
                         : new Dictionary<string, string>();
                 }

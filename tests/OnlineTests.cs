@@ -132,7 +132,7 @@ public class OnlineTests
             play.host.Tap("PopupRestart");
             play.host.Wait(0.5f);
             Assert.Contains("RPC SetPlayer(", play.Output);
-            Assert.Contains("Ann", play.Show());
+            Assert.Null(Popup(play));
             play.host.Pause(true);
             Assert.Equal("popup: Connection lost [PopupRestart] [PopupMenu]", Popup(play));
         }

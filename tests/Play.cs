@@ -20,7 +20,7 @@ sealed class Play : IDisposable
 
     public Play(string prefsFile = null, Action beforeStart = null)
     {
-        prefs = prefsFile ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "stones-" + Guid.NewGuid() + ".json");
+        prefs = prefsFile ?? NewPrefsFile();
         Console.SetOut(output);
         host = new Host(prefs);
         if (beforeStart != null)
@@ -33,11 +33,17 @@ sealed class Play : IDisposable
     /// <summary>A player back for another run: named, with the first slidesDone tutorial slides done.</summary>
     public static Play Returning(Action beforeStart = null, int slidesDone = 7)
     {
-        string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "stones-" + Guid.NewGuid() + ".json");
+        string file = NewPrefsFile();
         Dictionary<string, string> saved = Enumerable.Range(0, slidesDone).ToDictionary(i => "Tutorial_TutorialSlide" + i + "_State", i => "Complete");
         saved["inputNameShow"] = "1";
         File.WriteAllText(file, System.Text.Json.JsonSerializer.Serialize(saved));
         return new Play(file, beforeStart);
+    }
+
+    /// <summary>A settings file of its own for each run, in the temporary folder.</summary>
+    private static string NewPrefsFile()
+    {
+        return System.IO.Path.Combine(System.IO.Path.GetTempPath(), "stones-" + Guid.NewGuid() + ".json");
     }
 
     public string Output

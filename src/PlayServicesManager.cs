@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.SocialPlatforms;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 
@@ -52,11 +53,17 @@ public class PlayServicesManager : MonoBehaviour
 						return;
 					}
 					int localValue = PlayerPrefs.GetInt("winsCount");					
-					// Keeps the higher of the local and leaderboard counts so neither side loses
-					// wins.
-					int maxValue = Math.Max(localValue, (int)Social.CreateLeaderboard().localUserScore.value);
-					PlayerPrefs.SetInt("winsCount", maxValue);
-					Social.ReportScore(maxValue, LEADER_BOARD_ID, null);
+					// The board has no score of the user until LoadScores has loaded it.
+					ILeaderboard leaderboard = Social.CreateLeaderboard();
+					leaderboard.id = LEADER_BOARD_ID;
+					leaderboard.LoadScores((bool loaded) =>
+						{
+							// Keeps the higher of the local and leaderboard counts so neither side loses
+							// wins.
+							int maxValue = Math.Max(localValue, loaded ? (int)leaderboard.localUserScore.value : 0);
+							PlayerPrefs.SetInt("winsCount", maxValue);
+							Social.ReportScore(maxValue, LEADER_BOARD_ID, null);
+						});
 				}
 				else
 				{

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's social API (UnityEngine.Social, UnityEngine.SocialPlatforms):
 // no sign-in service is reached. Local keeps the local user's best score per board in memory
-// and shows a board by printing it; the platforms of stubs/ build on it.
+// and shows a board by printing it; the platforms of stubs/ build on it. A leaderboard has no
+// score until LoadScores has loaded it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -57,7 +58,9 @@ namespace UnityEngine.SocialPlatforms
 
     public interface ILeaderboard
     {
+        string id { get; set; }
         IScore localUserScore { get; }
+        void LoadScores(Action<bool> callback);
     }
 
     public interface IScore
@@ -65,7 +68,7 @@ namespace UnityEngine.SocialPlatforms
         long value { get; }
     }
 
-    public class Local : ISocialPlatform, ILocalUser, ILeaderboard, IScore
+    public class Local : ISocialPlatform, ILocalUser
     {
         private readonly Dictionary<string, long> scores = new Dictionary<string, long>();
 
@@ -100,20 +103,9 @@ namespace UnityEngine.SocialPlatforms
             }
         }
 
-        /// <summary>The leaderboard with no id set: its score is the user's best on any board.</summary>
         public ILeaderboard CreateLeaderboard()
         {
-            return this;
-        }
-
-        public IScore localUserScore
-        {
-            get { return this; }
-        }
-
-        public long value
-        {
-            get { return scores.Values.DefaultIfEmpty().Max(); }
+            return new Leaderboard(this);
         }
 
         public void ShowLeaderboardUI()
@@ -128,6 +120,33 @@ namespace UnityEngine.SocialPlatforms
         {
             long score;
             Debug.Log(GetType().Name + ": leaderboard " + board + ": " + (scores.TryGetValue(board, out score) ? "you " + score : "no scores"));
+        }
+
+        /// <summary>A board of this platform; loaded by a signed-in user, its score is the user's, 0 when none.</summary>
+        private class Leaderboard : ILeaderboard, IScore
+        {
+            private readonly Local platform;
+
+            public Leaderboard(Local platform)
+            {
+                this.platform = platform;
+            }
+
+            public string id { get; set; }
+
+            public IScore localUserScore { get; private set; }
+
+            public long value { get; private set; }
+
+            public void LoadScores(Action<bool> callback)
+            {
+                if (platform.authenticated)
+                {
+                    value = platform.scores.GetValueOrDefault(id);
+                    localUserScore = this;
+                }
+                callback(platform.authenticated);
+            }
         }
     }
 }

@@ -301,7 +301,8 @@ public class PhotonManager : Photon.MonoBehaviour
             otherName = other.customProperties["name"].ToString();
         }
         MirroringGameField();
-        UIController.Instance.UpdatePlayersNames(UIController.Instance.menuInputName.label.text, otherName);
+        string localName = UIController.Instance.menuInputName.label.text;
+        UIController.Instance.UpdatePlayersNames(otherPlayer == Player.Yellow ? otherName : localName, otherPlayer == Player.Yellow ? localName : otherName);
 		onlinePlayer.StartGame(otherPlayer);
         UIController.Instance.RestartGame();
         UIController.Instance.startGame = true;

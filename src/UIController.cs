@@ -119,10 +119,8 @@ public class UIController : MonoBehaviour {
     }
 
     public void UpdatePlayersNames(string nameYellow, string nameBlue) {
-        // The names go to the opposite labels: yellow's name lands on the blue label and blue's on
-        // the yellow one.
-        gameScreen.yellowName.text = nameBlue;
-        gameScreen.blueName.text = nameYellow;
+        gameScreen.yellowName.text = nameYellow;
+        gameScreen.blueName.text = nameBlue;
     }
 
     public void UpdateGameMode(GameMode newGameMode) {

@@ -114,6 +114,7 @@ public class OnlineTests
     {
         using (Play play = Play.Returning())
         {
+            play.host.Type("NameField", "Bo");
             play.host.Tap("PlayOnline");
             SearchUntil(play, "Waiting for the opponent");
             play.host.Remote("drop", new string[0]);
@@ -126,6 +127,7 @@ public class OnlineTests
             play.host.Wait(0.1f);
             Assert.Equal("popup: Opponent disconnected! [PopupRestart] [PopupMenu]", Popup(play));
             Joined(play, "Yellow", "PopupRestart");
+            Assert.Contains("players: yellow Bo, blue Ann", play.Show());
             play.host.Remote("drop", new string[0]);
             Assert.Equal("popup: Connection lost [PopupRestart] [PopupMenu]", Popup(play));
             // Ann's room stays for her, and the new search joins it and draws the colours.

@@ -380,7 +380,7 @@ public class ComputerPlayer : BasicPlayer
                 list.Add(path.Key);
             }
         }
-        return list[UnityEngine.Random.Range(0, list.Count)];
+        return list.Count > 0 ? list[UnityEngine.Random.Range(0, list.Count)] : null;
     }
 
     /// <summary>

@@ -55,7 +55,7 @@ public class FrameAnimation : MonoBehaviour
 
                 frameStartTime = Time.time;
 
-                if (currentFrameIndex == framesAtlas.spriteList.Count - 1 && !pingPong)
+                if (currentFrameIndex == framesAtlas.spriteList.Count - 1 && !pingPong && loop)
                 {
                     currentFrameIndex = 0;
                 }

@@ -283,9 +283,7 @@ public class SoundEffectsController : MonoBehaviour
 			AudioSource source = (AudioSource)_effectsInstantiated [effect] [index];
 			// With effects disabled, a source may still be created, but nothing plays.
 			if (_effectsAllowed) {
-				if (loop) {
-					source.loop = true;
-				}
+				source.loop = loop;
 				source.time = time;
 				source.volume = volume;
 				source.Play ();
@@ -296,7 +294,7 @@ public class SoundEffectsController : MonoBehaviour
 	public void StopEffect (SoundEffectsTypes effect)
 	{
 		// Stop, pause and unpause act only on the first pooled source of an effect.
-		if (_effectsInstantiated.ContainsKey (effect) && _effectsInstantiated [effect] [0] != null) {
+		if (_effectsInstantiated.ContainsKey (effect) && _effectsInstantiated [effect].Count > 0 && _effectsInstantiated [effect] [0] != null) {
 			AudioSource source = (AudioSource)_effectsInstantiated [effect] [0];
 			if (source.isPlaying) {
 				source.Stop ();
@@ -310,7 +308,7 @@ public class SoundEffectsController : MonoBehaviour
 	{
 		_pausedEffects = new List<SoundEffectsTypes> ();
 		foreach (KeyValuePair<SoundEffectsTypes, ArrayList> source in _effectsInstantiated) {
-			if (source.Value [0] != null) {
+			if (source.Value.Count > 0 && source.Value [0] != null) {
 				AudioSource src = (AudioSource)source.Value [0];
 				if (src.isPlaying) {
 					src.Pause ();
@@ -332,7 +330,7 @@ public class SoundEffectsController : MonoBehaviour
 
 	public void PauseEffect (SoundEffectsTypes effect)
 	{
-		if (_effectsInstantiated.ContainsKey (effect) && _effectsInstantiated [effect] [0] != null) {
+		if (_effectsInstantiated.ContainsKey (effect) && _effectsInstantiated [effect].Count > 0 && _effectsInstantiated [effect] [0] != null) {
 			AudioSource source = (AudioSource)_effectsInstantiated [effect] [0];
 			if (source.isPlaying) {
 				source.Pause ();
@@ -345,12 +343,12 @@ public class SoundEffectsController : MonoBehaviour
 	IEnumerator SwitchMusic (MusicTypes music)
 	{
 		_pausedMusicTime = 0;
-		// The current track fades from 0.9 down to 0.1 (SOUNDS_VOLUME − 1 steps) before all tracks
+		// The current track fades from 0.4 down to 0.1 (MUSIC_VOLUME − 1 steps) before all tracks
 		// are stopped and muted.
 		if (_currentMusic != MusicTypes.None &&
 			_musicInstantiated[_currentMusic].volume > 0 &&
 			!_musicInstantiated[_currentMusic].mute) {
-			for (int i = ((int)(SOUNDS_VOLUME)) - 1; i > 0; i --) {
+			for (int i = ((int)(MUSIC_VOLUME)) - 1; i > 0; i --) {
 				_musicInstantiated[_currentMusic].volume = i * 0.1f;
 				yield return new WaitForSeconds (0.1f);
 			}

@@ -23,6 +23,7 @@ public class MenuScreen : MonoBehaviour
 	/// AnimationShow tweens it to y 0.
 	/// </summary>
 	private Vector3 inputNameHidePos=new Vector3(0,400,0);
+	private bool exitAsked;
 
 	void Start ()
 	{
@@ -51,7 +52,6 @@ public class MenuScreen : MonoBehaviour
 
 	public void OnLocalButtonPress(bool isPressed)
 	{
-		GA.API.Design.NewEvent("PlayLocal");
 		// While tutorial slide 0 is up, holding the local button stops its target pulse and
 		// releasing restarts it.
 		if (isPressed && Tutorial.Instance.IsActiveSlide(0))
@@ -70,7 +70,6 @@ public class MenuScreen : MonoBehaviour
 	/// </summary>
 	public void OnOnlineButtonPress(bool isPressed)
 	{
-		GA.API.Design.NewEvent("PlayOnline");
 		if (isPressed && Tutorial.Instance.IsActiveSlide(5))
 		{
 			Tutorial.Instance.slides[5].StopTargetScale();
@@ -83,11 +82,13 @@ public class MenuScreen : MonoBehaviour
 
 	public void OnPlayLocalButtonPressed()
 	{
+		GA.API.Design.NewEvent("PlayLocal");
 		StartCoroutine(PressLocal());
 	}
 
 	public void OnPlayOnlineButtonPressed()
 	{
+		GA.API.Design.NewEvent("PlayOnline");
 		// Input is locked here, before the coroutine starts; PressLocal locks inside its coroutine
 		// instead.
 		UIController.Instance.UpdateLock(true);
@@ -146,9 +147,9 @@ public class MenuScreen : MonoBehaviour
 	{
 		if (Application.platform == RuntimePlatform.Android)
 		{
-			// The back key is ignored while a popup is open, so the popup keeps it and no second
-			// exit dialog stacks up.
-			if(!UIController.Instance.uiPopup.gameObject.GetActive())
+			// The back key is ignored while a popup is open or the menu hides for the exit popup, so
+			// the popup keeps it and no second exit dialog stacks up.
+			if(!UIController.Instance.uiPopup.gameObject.GetActive() && !exitAsked)
 			{
 				if (Input.GetKeyDown(KeyCode.Escape))
 				{
@@ -163,7 +164,9 @@ public class MenuScreen : MonoBehaviour
 	/// </summary>
 	public IEnumerator PressExit()
 	{
+		exitAsked = true;
 		yield return StartCoroutine(AnimationHide());
+		exitAsked = false;
 		UIController.Instance.uiPopup.ShowConfirmationMessage(TextManager.exitGame, null, null, (buttonEvent) =>
 		{
 			if (buttonEvent == UIPopup.ButtonEvent.OK)

@@ -121,12 +121,13 @@ public class StonePath : MonoBehaviour {
 	public float GetDistance (Vector3 point)
 	{
 		// Distance from the point to the line through the ends: twice the triangle area (Heron's
-		// formula) divided by the base. Example: sides 4, 3, 5 give area 6, so distance 3.
+		// formula) divided by the base. Example: sides 4, 3, 5 give area 6, so distance 3. A point on
+		// the line can make the product a rounding error below 0, which counts as 0.
 		float a = (point2.transform.position - point1.transform.position).magnitude;
 		float b = (point          - point1.transform.position).magnitude;
 		float c = (point2.transform.position - point         ).magnitude;
 		float p = (a+b+c)/2f;
-		return 2f * Mathf.Sqrt (p * (p-a) * (p-b) * (p-c)) / a;
+		return 2f * Mathf.Sqrt (Mathf.Max (0f, p * (p-a) * (p-b) * (p-c))) / a;
 	}
 
 	public StonePoint GetEndPoint ()

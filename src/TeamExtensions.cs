@@ -20,12 +20,12 @@ internal static class TeamExtensions
 		{
 			UnityEngine.Debug.LogWarning("JoinTeam was called in state: " + PhotonNetwork.connectionStateDetailed + ". Not connectedAndReady.");
 		}
-		PunTeams.Team team2 = TeamExtensions.GetTeam(PhotonNetwork.player);
-		// Properties are sent only when the local player's team differs, which avoids a redundant
+		PunTeams.Team team2 = TeamExtensions.GetTeam(player);
+		// Properties are sent only when the player's team differs, which avoids a redundant
 		// network update.
 		if (team2 != team)
 		{
-			PhotonPlayer player2 = PhotonNetwork.player;
+			PhotonPlayer player2 = player;
 			ExitGames.Client.Photon.Hashtable hashtable = new ExitGames.Client.Photon.Hashtable();
 			hashtable.Add("team", (byte)team);
 		    player2.SetCustomProperties(hashtable);

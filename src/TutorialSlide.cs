@@ -115,15 +115,15 @@ public class TutorialSlide : MonoBehaviour {
     }
 
     public void StopTargetScale() {
-        // Clearing the flag is what ends the loop, since the coroutine was started by reference
-        // and the named stop does not match it.
+        // The loop was started by name, so the named stop ends it at once, and a restart within
+        // its 0.8 s cycle runs one loop only.
         startScale = false;
         StopCoroutine("ScaleTargetButtons");
     }
 
     public void StartTargetScale() {
         startScale = true;
-        StartCoroutine(ScaleTargetButtons());
+        StartCoroutine("ScaleTargetButtons");
     }
 
     public void UpdateTargetClickEvents(bool isEnable) {

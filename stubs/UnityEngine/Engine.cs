@@ -211,9 +211,9 @@ namespace UnityEngine
             return coroutine;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner)
+        internal static void StopCoroutines(MonoBehaviour owner, string methodName = null)
         {
-            foreach (Coroutine coroutine in coroutines.Where(c => c.owner == owner).ToArray())
+            foreach (Coroutine coroutine in coroutines.Where(c => c.owner == owner && (methodName == null || c.methodName == methodName)).ToArray())
             {
                 coroutine.done = true;
                 coroutines.Remove(coroutine);
@@ -268,6 +268,7 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator routine;
+        internal string methodName;
         internal object wait;
         internal int frame;
         internal int endOfFrame;

@@ -141,6 +141,11 @@ namespace UnityEngine
             return Math.Abs(f);
         }
 
+        public static float Max(float a, float b)
+        {
+            return Math.Max(a, b);
+        }
+
         public static float Clamp01(float value)
         {
             return Math.Clamp(value, 0f, 1f);

@@ -247,12 +247,18 @@ namespace UnityEngine
             return Engine.StartCoroutine(this, routine);
         }
 
-        /// <summary>
-        /// Stops only routines started by that method name. The scripts start every routine by
-        /// reference, so there is never one to stop.
-        /// </summary>
+        /// <summary>Starts the routine the named method returns; StopCoroutine with that name stops it.</summary>
+        public Coroutine StartCoroutine(string methodName)
+        {
+            Coroutine coroutine = StartCoroutine((IEnumerator)Engine.Call(this, methodName));
+            coroutine.methodName = methodName;
+            return coroutine;
+        }
+
+        /// <summary>Stops only routines started by that method name.</summary>
         public void StopCoroutine(string methodName)
         {
+            Engine.StopCoroutines(this, methodName);
         }
     }
 

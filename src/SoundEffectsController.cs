@@ -23,7 +23,6 @@ public class SoundEffectsController : MonoBehaviour
 	private bool _effectsAllowed = true;
 	private bool _musicAllowed = true;
 	private const int MUSIC_VOLUME = 5;
-	private const int SOUNDS_VOLUME = 10;
 
 	private SoundEffectsController ()
 	{

@@ -20,15 +20,13 @@ internal static class TeamExtensions
 		{
 			UnityEngine.Debug.LogWarning("JoinTeam was called in state: " + PhotonNetwork.connectionStateDetailed + ". Not connectedAndReady.");
 		}
-		PunTeams.Team team2 = TeamExtensions.GetTeam(player);
 		// Properties are sent only when the player's team differs, which avoids a redundant
 		// network update.
-		if (team2 != team)
+		if (player.GetTeam() != team)
 		{
-			PhotonPlayer player2 = player;
 			ExitGames.Client.Photon.Hashtable hashtable = new ExitGames.Client.Photon.Hashtable();
 			hashtable.Add("team", (byte)team);
-		    player2.SetCustomProperties(hashtable);
+		    player.SetCustomProperties(hashtable);
 		}
 	}
 }

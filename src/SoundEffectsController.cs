@@ -196,7 +196,7 @@ public class SoundEffectsController : MonoBehaviour
 			if (entry.Value.volume > 0) {
 				// Fades 0.4 → 0.1, then stops and mutes the source. Re-enabling music mid-fade
 				// ends the coroutine and leaves the remaining sources playing.
-				for (int i = ((int)(MUSIC_VOLUME)) - 1; i > 0; i --) {
+				for (int i = MUSIC_VOLUME - 1; i > 0; i --) {
 					entry.Value.volume = i * 0.1f;
 					yield return new WaitForSeconds (0.1f);
 					if (_musicAllowed) yield break;
@@ -212,8 +212,8 @@ public class SoundEffectsController : MonoBehaviour
 	{
 		// Unlike the other stop, this leaves the source at volume 1 after stopping it.
 		if (source.volume > 0) {
-			for (int _i = (int)(MUSIC_VOLUME) - 1; _i > 0; _i --) {
-					source.volume = _i * 0.1f;
+			for (int i = MUSIC_VOLUME - 1; i > 0; i --) {
+					source.volume = i * 0.1f;
 					yield return new WaitForSeconds (0.1f);
 			}
 		}
@@ -347,7 +347,7 @@ public class SoundEffectsController : MonoBehaviour
 		if (_currentMusic != MusicTypes.None &&
 			_musicInstantiated[_currentMusic].volume > 0 &&
 			!_musicInstantiated[_currentMusic].mute) {
-			for (int i = ((int)(MUSIC_VOLUME)) - 1; i > 0; i --) {
+			for (int i = MUSIC_VOLUME - 1; i > 0; i --) {
 				_musicInstantiated[_currentMusic].volume = i * 0.1f;
 				yield return new WaitForSeconds (0.1f);
 			}

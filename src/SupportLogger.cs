@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 public class SupportLogger : MonoBehaviour
@@ -7,15 +6,15 @@ public class SupportLogger : MonoBehaviour
 	
 	public void Start()
 	{
-		GameObject gameObject = GameObject.Find("PunSupportLogger");
+		GameObject logger = GameObject.Find("PunSupportLogger");
 		// The logger object survives scene loads, so this lookup keeps a later scene from adding a
 		// second one.
-		if (gameObject == null)
+		if (logger == null)
 		{
-			gameObject = new GameObject("PunSupportLogger");
-			UnityEngine.Object.DontDestroyOnLoad(gameObject);
-			SupportLogging supportLogging = gameObject.AddComponent<SupportLogging>();
-			supportLogging.LogTrafficStats = this.LogTrafficStats;
+			logger = new GameObject("PunSupportLogger");
+			DontDestroyOnLoad(logger);
+			SupportLogging supportLogging = logger.AddComponent<SupportLogging>();
+			supportLogging.LogTrafficStats = LogTrafficStats;
 		}
 	}
 }

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 public class TestDontDestroyOnLoad : MonoBehaviour
@@ -6,6 +5,6 @@ public class TestDontDestroyOnLoad : MonoBehaviour
 	private void Awake()
 	{
 		// Keeps this whole GameObject alive when a new scene loads.
-		UnityEngine.Object.DontDestroyOnLoad(base.gameObject);
+		DontDestroyOnLoad(gameObject);
 	}
 }

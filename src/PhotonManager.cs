@@ -134,23 +134,23 @@ public class PhotonManager : Photon.MonoBehaviour
                     return;
                 }
                 startJoiningRoom = true;
-                RoomInfo[] roomOptions =   PhotonNetwork.GetRoomList();
+                RoomInfo[] rooms =   PhotonNetwork.GetRoomList();
                 bool foundedRoom = false;
-                foreach (RoomInfo roomOption in roomOptions)
+                foreach (RoomInfo room in rooms)
                 {
-                    if (!roomOption.open)
+                    if (!room.open)
                     {
                         continue;
                     }
-                    if (roomOption.removedFromList)
+                    if (room.removedFromList)
                     {
                         continue;
                     }
                     // Only rooms with exactly one player are joined, so each room pairs two
                     // players.
-                    if (roomOption.playerCount == 1)
+                    if (room.playerCount == 1)
                     {                        
-                        PhotonNetwork.JoinRoom(roomOption.name);
+                        PhotonNetwork.JoinRoom(room.name);
                         foundedRoom = true;
                         UIController.Instance.uiPopup.UpdateMessage(TextManager.joinedRoom);
 

@@ -50,7 +50,7 @@ public class ComputerPlayer : BasicPlayer
     private void Start()
     {
         linesList = new List<List<int>>();
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < lines.Length; i++)
         {
             var line = new List<int>();
             line.AddRange(lines[i]);

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -175,7 +174,7 @@ public class OnlineTests
             PhotonServer.AddRoom("Solo", 1);
             play.host.Tap("PlayOnline");
             play.host.Wait(5);
-            Assert.Equal(6, Regex.Matches(play.Output, "join Solo refused").Count);
+            Assert.Equal(6, play.Count("join Solo refused"));
             Assert.Equal("popup: Failed connection to the room [Close]", Popup(play));
             Assert.False(UIController.Instance.uiPopup.loadingAnimation.play);
         }
@@ -230,9 +229,9 @@ public class OnlineTests
             SearchUntil(play, "Waiting for the opponent");
             play.host.Add("ServerTime");
             Assert.Matches(@"gui: Time Offset: -?\d+ \[fetch\]", play.Show());
-            int asked = Regex.Matches(play.Output, "Photon server: time").Count;
+            int asked = play.Count("Photon server: time");
             play.host.Gui("fetch");
-            Assert.Equal(asked + 1, Regex.Matches(play.Output, "Photon server: time").Count);
+            Assert.Equal(asked + 1, play.Count("Photon server: time"));
         }
     }
 

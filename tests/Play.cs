@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -49,6 +50,12 @@ sealed class Play : IDisposable
     public string Output
     {
         get { return output.ToString(); }
+    }
+
+    /// <summary>How many times the text has been printed.</summary>
+    public int Count(string text)
+    {
+        return Regex.Matches(Output, Regex.Escape(text)).Count;
     }
 
     public string Show()

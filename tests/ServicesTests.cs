@@ -7,11 +7,6 @@ using Xunit;
 
 public class ServicesTests
 {
-    private static int Count(Play play, string text)
-    {
-        return Regex.Matches(play.Output, Regex.Escape(text)).Count;
-    }
-
     private static Play WithWins(int wins, Action beforeStart)
     {
         return Play.Returning(() =>
@@ -49,7 +44,7 @@ public class ServicesTests
             Assert.Contains("PlayGamesPlatform: sign-in failed", play.Output);
             Assert.Equal(3, PlayerPrefs.GetInt("winsCount"));
             play.host.Tap("Leaderboard");
-            Assert.Equal(2, Count(play, "sign-in failed"));
+            Assert.Equal(2, play.Count("sign-in failed"));
             Assert.DoesNotContain("leaderboard", play.Output);
             PlayGamesPlatform.Instance.userSignsIn = true;
             play.host.Tap("Leaderboard");
@@ -75,8 +70,8 @@ public class ServicesTests
         {
             play.host.Tap("Facebook");
             play.host.Tap("Facebook");
-            Assert.Equal(1, Count(play, "FB.Login user_friends: logged in"));
-            Assert.Equal(2, Count(play, "FB.Feed link https://social.example/game-page, picture https://files.example/icon304.png?dl=1"));
+            Assert.Equal(1, play.Count("FB.Login user_friends: logged in"));
+            Assert.Equal(2, play.Count("FB.Feed link https://social.example/game-page, picture https://files.example/icon304.png?dl=1"));
         }
     }
 
@@ -92,7 +87,7 @@ public class ServicesTests
             FB.Login("user_friends");
             Assert.DoesNotContain("FB.Feed", play.Output);
             play.host.Pause(false);
-            Assert.Equal(1, Count(play, "FB.Feed"));
+            Assert.Equal(1, play.Count("FB.Feed"));
         }
     }
 
@@ -112,21 +107,21 @@ public class ServicesTests
         using (Play play = Play.Returning())
         {
             Assert.Matches("loaded at the Bottom\\s+Banner YOUR_AD_UNIT_ID hidden\\s+Banner YOUR_AD_UNIT_ID destroyed\\s+Banner YOUR_AD_UNIT_ID loaded", play.Output);
-            int loaded = Count(play, "loaded");
+            int loaded = play.Count("loaded");
             play.Local();
-            Assert.Equal(loaded, Count(play, "loaded"));
+            Assert.Equal(loaded, play.Count("loaded"));
             Assert.Contains("destroyed", play.Output.Substring(play.Output.LastIndexOf("loaded")));
             play.host.Set("net", "off");
             play.host.Tap("Menu");
             play.host.Tap("OK");
             play.host.Wait(3);
-            Assert.Equal(loaded, Count(play, "loaded"));
+            Assert.Equal(loaded, play.Count("loaded"));
             Assert.Equal("Connection unavailable", UIController.Instance.uiPopup.messageLabel.text);
             play.host.Set("net", "on");
             play.Local();
             play.host.Tap("Menu");
             play.host.Tap("OK");
-            Assert.Equal(loaded + 1, Count(play, "loaded"));
+            Assert.Equal(loaded + 1, play.Count("loaded"));
         }
     }
 
